@@ -218,6 +218,7 @@ public class HomeManager : MonoBehaviour
     void Start()
     {
         if(!isBuildAndroidNative_IOS){
+        CheckUserInfomationExist();
         GC.Collect();
         // 3 maximises the active window on Windows.
         ShowWindow(GetActiveWindow(), 3);
@@ -264,6 +265,8 @@ public class HomeManager : MonoBehaviour
             ChangeDomainThai();
             isShowWarrningKQHT = false;
             RegisterLoginController.isShowLoginPanelNow = false;
+            ActionNotify();
+            CallApiListStickerTopic(CallbackListStickerTopic);
         }
         //THEME EVENT
         string mThemeEvent = GetThemeEvent();
@@ -698,6 +701,7 @@ public class HomeManager : MonoBehaviour
     {
         if (callack)
         {
+            HomeManager.idLevel = idLevel;
             for (int i = 0; i < listLevelDetail.Length; i++)
             {
                 listLevelDetail[i].SetActive(false);
