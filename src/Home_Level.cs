@@ -1,5 +1,6 @@
-// A level slot of the level panel: its counts, and its click loads that level's units.
+// A level slot of the level panel: its counts; its click saves the level and loads Home with that level's units.
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class Home_Level : MonoBehaviour
@@ -11,14 +12,12 @@ public class Home_Level : MonoBehaviour
     public Text numberSten;
     public Text numberStenInDetail;
 
-    // levelId is the level the unit request takes (24, 25, 30); id is the level's number.
+    // levelId is the level the unit request takes (24, 25, 30); id is the level's number. The Home load
+    // (ActionNotify) requests PlayerPrefs "LevelId"; a fresh HomeManager holds no cards of the old level.
     public void OnClickLevel()
     {
-        HomeManager hm = HomeManager.instance;
         PlayerPrefs.SetInt("LevelId", levelId);
         PlayerPrefs.SetString("TextLevel", id.ToString());
-        hm.TextLevel.text = id.ToString();
-        hm.Loadding2.SetActive(true);
-        hm.CallApiListUnitAndLesson(levelId, hm.CallbackListUnitAndLesson);
+        SceneManager.LoadScene("Home");
     }
 }

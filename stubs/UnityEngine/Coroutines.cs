@@ -47,7 +47,6 @@ public class AsyncOperation : YieldInstruction
 {
     Action<AsyncOperation> _completed;
     public bool isDone { get; private set; }
-    public float progress => isDone ? 1f : 0f;
     // Like Unity, a handler added after completion runs at once.
     public event Action<AsyncOperation> completed
     {

@@ -38,7 +38,6 @@ public static class EngineHost
     static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
     static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
     static readonly LoopContext context = new LoopContext();
-    static Thread loopThread;
 
     public static void Post(Action a) => posted.Enqueue(a);
     public static GameObject[] AllRoots() => objects.Where(g => g.transform._parent == null).ToArray();
@@ -46,7 +45,6 @@ public static class EngineHost
 
     public static void Step()
     {
-        loopThread = Thread.CurrentThread;
         SynchronizationContext.SetSynchronizationContext(context);
         Time.frameCount++;
         Time.unscaledDeltaTime = 1f / 60f;
@@ -244,13 +242,6 @@ public static class EngineHost
     sealed class LoopContext : SynchronizationContext
     {
         public override void Post(SendOrPostCallback d, object state) => EngineHost.Post(() => d(state));
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == loopThread) { d(state); return; }
-            using var done = new ManualResetEventSlim();
-            EngineHost.Post(() => { try { d(state); } finally { done.Set(); } });
-            done.Wait();
-        }
         public override SynchronizationContext CreateCopy() => this;
     }
 }

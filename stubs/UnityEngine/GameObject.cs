@@ -118,5 +118,4 @@ public class MonoBehaviour : Behaviour
     public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
     public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
     public void Invoke(string methodName, float time) => EngineHost.invokes.Add((this, methodName, Time.timeD + time));
-    public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.b == this);
 }

@@ -25,7 +25,6 @@ public class Object
     public override string ToString() => $"{name} ({GetType().FullName})";
 
     public static void Destroy(Object obj, float t = 0f) => EngineHost.ScheduleDestroy(obj, t);
-    public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
     public static void DontDestroyOnLoad(Object target)
     {
         var go = target as GameObject ?? (target as Component)?.gameObject;

@@ -75,7 +75,6 @@ public static class Time
 {
     internal static double timeD, unscaledTimeD;
     public static float time => (float)timeD;
-    public static float unscaledTime => (float)unscaledTimeD;
     public static float deltaTime { get; internal set; }
     public static float unscaledDeltaTime { get; internal set; }
     public static float timeScale { get; set; } = 1f;

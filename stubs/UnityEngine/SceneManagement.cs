@@ -21,7 +21,6 @@ public struct Scene
     internal Scene(SceneData d) { data = d; }
     public string name => data?.name;
     public bool isLoaded => data != null && data.loaded;
-    public bool IsValid() => data != null;
     public GameObject[] GetRootGameObjects()
     {
         var d = data;
@@ -55,9 +54,7 @@ public static class SceneManager
     public static Scene GetActiveScene() => new Scene(active);
     public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => s.name == name));
 
-    public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-    public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(sceneName, mode, false);
+    public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(sceneName, mode, false);
     public static AsyncOperation UnloadSceneAsync(string sceneName) => Queue(sceneName, LoadSceneMode.Additive, true);
     public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options) => Queue(sceneName, LoadSceneMode.Additive, true);
     static AsyncOperation Queue(string name, LoadSceneMode mode, bool unload)
