@@ -28,7 +28,8 @@ public static class FakeServer
             {
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(ctx, dataDir));
+                // A request still in flight when the listener is stopped has nobody to answer.
+                ThreadPool.QueueUserWorkItem(_ => { try { Answer(ctx, dataDir); } catch (ObjectDisposedException) { } catch (HttpListenerException) { } });
             }
         }) { IsBackground = true }.Start();
         return listener;
