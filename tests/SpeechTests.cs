@@ -74,7 +74,9 @@ public class SpeechTests
             ProxySpeechDetectionPlugin.process = null;
             foreach (Process p in (chrome ?? OurChrome()).Append(proxy).Where(p => p != null && !p.HasExited)) { p.Kill(); p.WaitForExit(5000); }
         }
-        return File.ReadAllText(file);
+        string printed = File.ReadAllText(file);
+        File.Delete(file);
+        return printed;
     }
 
     // The "chrome" processes this test process started.
