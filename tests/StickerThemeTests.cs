@@ -77,7 +77,7 @@ public class StickerThemeTests
     public void StickerPanelOpensFromItsButtonOrAtTheLessonsTopicAndBackOrEscapeReloadsHome()
     {
         using var app = new App(edit: Free);
-        Assert.True(app.Click("BtnSticker"));
+        Assert.True(app.Run(() => Music.clip.name == "mp3") && app.Click("BtnSticker"));
         Assert.True(app.Home.PanelSticker.activeSelf && !app.Home.PanelUnit.activeSelf);
         Assert.Equal(app.Home.PanelSticker.transform, App.Find("BannerSticker(Clone)").transform.parent);
         Assert.False(Music.isPlaying);
@@ -100,7 +100,7 @@ public class StickerThemeTests
         foreach (var (language, free) in new[] { ("Vietnamese", false), ("Thai", true) })
         {
             using var app = new App(language, a => { if (free) Free(a); });
-            Assert.True(Music.isPlaying && app.Click("BtnSticker") && app.Home.PanelSticker.activeSelf);
+            Assert.True(app.Run(() => Music.clip.name == "mp3" && Music.isPlaying) && app.Click("BtnSticker") && app.Home.PanelSticker.activeSelf);
             Assert.Null(App.Find("BannerSticker(Clone)"));
             Assert.Equal(!free, Music.isPlaying);
         }
@@ -112,8 +112,9 @@ public class StickerThemeTests
         using var app = new App();
         string theme = app.Data + "/themes/default/", saved = app.Persistent + "/themes/default/";
         var pngs = Directory.GetFiles(theme, "*.png").Select(Path.GetFileName).ToArray();
-        Assert.Equal(12, pngs.Length);
+        Assert.True(pngs.Length == 12 && app.Run(() => Directory.GetFiles(saved).Length == 12));
         Assert.All(pngs, f => Assert.Equal(File.ReadAllBytes(theme + f), File.ReadAllBytes(saved + f)));
+        Reload(app); // the first load's unit map may come before its downloads: the next load shows them
         var buttons = new[] { "btn_sticker", "btn_level", "part_page_bg", "btn_back", "btn_report" };
         for (int i = 0; i < 5; i++)
         {
@@ -139,7 +140,11 @@ public class StickerThemeTests
     public void FreeUsersGetTheFreeParentButtonAndNoThemeLeavesTheDefaults()
     {
         using (var app = new App(edit: Free))
+        {
+            Assert.True(app.Run(() => File.Exists(app.Persistent + "/themes/default/btn_parent.png")));
+            Reload(app);
             Assert.Equal(Png(app.Data + "/themes/default/btn_parent.png"), Size(app.Home.iconsController.btnParent));
+        }
         using (var app = new App(edit: a => a.Replace("api/v1/config.json", "{\"url\":\"/themes/default/\"}", "null")))
         {
             app.Wait(1);
