@@ -28,7 +28,7 @@ public static class FakeServer
             {
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(ctx, dataDir));
+                ThreadPool.QueueUserWorkItem(_ => { try { Answer(ctx, dataDir); } catch (Exception e) { Console.WriteLine("Answer failed: " + e.Message); } });
             }
         }) { IsBackground = true }.Start();
         return listener;
