@@ -115,6 +115,7 @@ public static class HomeScene
         hm.iconsController = hm.PanelUnit.AddComponent<PanelUnitIconsController>();
         hm.scrollRectUnit = Go<ScrollRect>("ScrollUnit", unit);
         hm.ListUnitParent = Go("ListUnitParent", hm.scrollRectUnit.transform);
+        hm.ListUnitParent.AddComponent<HorizontalLayoutGroup>();
         hm.TextLevel = Label("TextLevel", unit, "1");
         var btnLevel = Btn("BtnLevel", unit, hm.OnClickButtonLevel);
         var btnSticker = Btn("BtnSticker", unit, () => hm.OnClickButtonSticker(true));

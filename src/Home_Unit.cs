@@ -13,10 +13,5 @@ public class Home_Unit : MonoBehaviour
     void Start()
     {
         HomeManager.instance.ChangeThemeCarUnit(Car, isCar);
-        // Stands in for the strip's horizontal layout group: each unit sits after the ones before it.
-        float x = 0;
-        for (int i = 0; i < transform.GetSiblingIndex(); i++)
-            x += transform.parent.GetChild(i).GetComponent<RectTransform>().sizeDelta.x;
-        GetComponent<RectTransform>().anchoredPosition = new Vector2(x, 0);
     }
 }

@@ -71,6 +71,17 @@ namespace UnityEngine.UI
     {
         public float matchWidthOrHeight;
     }
+
+    // Lays its active children out left to right by their widths.
+    public class HorizontalLayoutGroup : UIBehaviour
+    {
+        void Update()
+        {
+            float x = 0;
+            foreach (RectTransform t in transform)
+                if (t.gameObject.activeSelf) { t.anchoredPosition = new Vector2(x, 0); x += t.sizeDelta.x; }
+        }
+    }
 }
 
 namespace UnityEngine.UI.Extensions
