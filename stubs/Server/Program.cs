@@ -29,7 +29,7 @@ public static class FakeServer
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
                 // A request still in flight when the listener is stopped has nobody to answer.
-                ThreadPool.QueueUserWorkItem(_ => { try { Answer(ctx, dataDir); } catch (ObjectDisposedException) { } catch (HttpListenerException) { } });
+                ThreadPool.QueueUserWorkItem(_ => { try { Answer(ctx, dataDir); } catch (Exception) when (!listener.IsListening) { } });
             }
         }) { IsBackground = true }.Start();
         return listener;
