@@ -28,8 +28,8 @@ public static class FakeServer
             {
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
-                // A request still in flight when the listener is stopped has nobody to answer.
-                ThreadPool.QueueUserWorkItem(_ => { try { Answer(ctx, dataDir); } catch (Exception) when (!listener.IsListening) { } });
+                // A request still in flight when the listener is stopped has nobody to answer: it is dropped.
+                ThreadPool.QueueUserWorkItem(_ => { try { Answer(ctx, dataDir); } catch (Exception e) { Console.WriteLine("answer dropped: " + e.Message); } });
             }
         }) { IsBackground = true }.Start();
         return listener;
