@@ -6,7 +6,7 @@ using UnityEngine.UI.Extensions;
 
 public static class HomeScene
 {
-    static GameObject Go(string name, Transform parent, bool active = true)
+    internal static GameObject Go(string name, Transform parent, bool active = true)
     {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
@@ -24,7 +24,7 @@ public static class HomeScene
         return t;
     }
 
-    static Button Btn(string name, Transform parent, UnityAction onClick, bool active = true)
+    internal static Button Btn(string name, Transform parent, UnityAction onClick, bool active = true)
     {
         var go = Go(name, parent, active);
         go.AddComponent<Image>();

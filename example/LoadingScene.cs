@@ -20,7 +20,7 @@ public static class LoadingScene
         root.AddComponent<UsingFirebaseAnalytic>();
         root.AddComponent<UsingFirebaseAuth>();
         PopupManager popup = root.AddComponent<PopupManager>();
-        GameObject prefabs = Child("Prefabs", root.transform);
+        GameObject prefabs = HomeScene.Go("Prefabs", root.transform);
         prefabs.SetActive(false);
         popup.dialogPrefab = Dialog(prefabs.transform);
         // The loading controller stays a scene object, so it runs again on every load of this scene.
@@ -31,24 +31,15 @@ public static class LoadingScene
 
     static GameObject Dialog(Transform parent)
     {
-        GameObject dialog = Child("Dialog", parent);
+        GameObject dialog = HomeScene.Go("Dialog", parent);
         dialog.AddComponent<Image>();
-        Child("Title", dialog.transform).AddComponent<Text>();
-        Child("Message", dialog.transform).AddComponent<Text>();
+        HomeScene.Go("Title", dialog.transform).AddComponent<Text>();
+        HomeScene.Go("Message", dialog.transform).AddComponent<Text>();
         foreach (string name in new[] { "BtnOk", "BtnYes", "BtnNo" })
         {
-            GameObject button = Child(name, dialog.transform);
-            button.AddComponent<Image>();
-            button.AddComponent<Button>();
-            Child("Text", button.transform).AddComponent<Text>();
+            Button button = HomeScene.Btn(name, dialog.transform, null);
+            HomeScene.Go("Text", button.transform).AddComponent<Text>();
         }
         return dialog;
-    }
-
-    static GameObject Child(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
     }
 }
