@@ -1619,6 +1619,7 @@ public class HomeManager : MonoBehaviour
         // The back handler reads isShowWarrningKQHT when it is clicked, not when it is added. It
         // therefore sees the value left by the loop above or by any later CalculatorPartAndLesson
         // run.
+        btnBackPart.onClick.RemoveAllListeners();
         btnBackPart.onClick.AddListener(()=> {
             OnClickBackPart(isShowWarrningKQHT);
         });
@@ -2390,8 +2391,7 @@ public class HomeManager : MonoBehaviour
                                         }
 
                                         // j + 1 exists here because j < listLesson.Count − 1 is
-                                        // checked above. The non-VIP branch further down has no
-                                        // such check.
+                                        // checked above.
                                         if (!listLesson[j + 1].GetComponent<Home_Lesson>().isLessonCompleted)
                                         {
                                             listLesson[j + 1].GetComponent<Home_Lesson>().LockAndStar.SetActive(false);
@@ -2515,7 +2515,7 @@ public class HomeManager : MonoBehaviour
                                         }
                                     }
 
-                                    if (!listLesson[j + 1].GetComponent<Home_Lesson>().isLessonCompleted)
+                                    if (j < listLesson.Count - 1 && !listLesson[j + 1].GetComponent<Home_Lesson>().isLessonCompleted)
                                     {
                                         listLesson[j + 1].GetComponent<Home_Lesson>().LockAndStar.SetActive(false);
                                         listLesson[j + 1].GetComponent<Home_Lesson>().nameLesson.color =
@@ -2597,7 +2597,7 @@ public class HomeManager : MonoBehaviour
 
                                     listLesson[j].transform.parent.GetChild(1).gameObject.SetActive(false);
                                     listLesson[j].transform.parent.GetChild(0).GetChild(0).gameObject.SetActive(true);
-                                    indexMove =
+                                    if (j < listLesson.Count - 1) indexMove =
                                         listLesson[j + 1].transform.parent.parent.parent.parent.GetSiblingIndex();
                                     OnClickLessonInLevelDetail(indexMove);
                                     listLesson[j].GetComponent<Home_Lesson>().FillStar();

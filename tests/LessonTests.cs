@@ -170,6 +170,24 @@ public class LessonTests
     }
 
     [Fact]
+    public void AFreeUsersLastPartOfALevelClosesTheRatingAndOpensTheReport()
+    {
+        using var app = new App(edit: a => { R(a, "user/info.json", "vip':30", "vip':0"); File.WriteAllText(Path.Combine(a.Persistent, "PlayerPrefs.json"), "{\"Ints\":{\"LevelId\":25,\"unlockLevel\":2}}");
+            Json(a, "progress/25.json", "{'data':{'levelInfos':{'25':{'lessonFinished':['201'],'lessonPoints':{'201':90},'partPoints':{'2021':90,'2022':90,'2023':90}}}}}"); });
+        Play(app, "BtnLesson2", "BtnPart4", 10.7f, 90);
+        Assert.Equal((false, true, false), (Loaded("PartRating"), Music.isPlaying, app.Home.mPartReport.GetComponent<PartReport>().btnVisible.activeSelf));
+    }
+
+    [Fact]
+    public void AfterAReplayOneBackClickGivesOneWarning()
+    {
+        using var app = new App(edit: Scores("'1041':90,'1042':90"));
+        Play(app, "BtnLesson4", "BtnPart1", 10.6f, 90);
+        app.Click("BtnBackPart");
+        Assert.Equal(1, Count(app, "PanelPopupWarrningKQHT"));
+    }
+
+    [Fact]
     public void TetPopupAndUnlockPartOpenTheNextPartWithoutStartingIt()
     {
         using var app = new App(edit: a => R(a, "config.json", "TET','value':'0'", "TET','value':'1'"));
