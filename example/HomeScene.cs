@@ -6,6 +6,9 @@ using UnityEngine.UI.Extensions;
 
 public static class HomeScene
 {
+    // Names a unit row of the level detail by its place (BtnUnit1, BtnUnit2, ...), for the typed click.
+    class RowName : MonoBehaviour { void Start() => name = "BtnUnit" + (transform.GetSiblingIndex() + 1); }
+
     internal static GameObject Go(string name, Transform parent, bool active = true)
     {
         var go = new GameObject(name);
@@ -273,7 +276,9 @@ public static class HomeScene
         rep.imgComplete = Go("ImgComplete", rt, false);
         hm.PartReportPrefab = rep.gameObject;
 
-        var row = Go<ItemLevel>("ItemLevel", p);
+        var row = Btn("ItemLevel", p, null).gameObject.AddComponent<ItemLevel>();
+        row.GetComponent<Button>().onClick.AddListener(row.OnClickItemLevel);
+        row.gameObject.AddComponent<RowName>();
         row.textTitle = Label("TextTitle", row.transform);
         row.textContent = Label("TextContent", row.transform);
         hm.ItemListLevelPrefab = row.gameObject;
@@ -323,6 +328,7 @@ public static class HomeScene
         Btn("BtnLeavePart", hm.PanelPopupWarrningKQHTPrefab.transform, () => hm.OnClickBackPart(false));
         hm.PanelPopUpEventTet = Popup("PanelPopUpEventTet", p, "Tet event");
         hm.popupJoinLiveClassNow = Popup("PopupJoinLiveClassNow", p, "Live class now");
+        Btn("BtnLiveClassNow", hm.popupJoinLiveClassNow.transform, hm.popupJoinLiveClassNow.AddComponent<PopupJoinLiveClassNow>().OnClickClose);
         hm.Intro = Popup("Intro", p, "Intro");
         hm.bantayHuongDan = Go<Image>("Hand", p).gameObject;
         hm.TargetLessonPrefab = Go<Image>("TargetLesson", p).gameObject;

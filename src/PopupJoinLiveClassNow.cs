@@ -1,7 +1,13 @@
-// The live-class reminder popup: set once the user has acted on it, so it stops showing.
+// The live-class reminder popup: its click marks that the user has acted on it, so it stops showing, and closes it.
 using UnityEngine;
 
 public class PopupJoinLiveClassNow : MonoBehaviour
 {
     public static bool interaction;
+
+    public void OnClickClose()
+    {
+        interaction = true;
+        Destroy(gameObject);
+    }
 }

@@ -140,7 +140,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void LevelPanelOpensAndClosesScrollsTheStripAndEscapeQuits()
+    public void LevelPanelOpensAndClosesAUnitRowScrollsTheStripToItsBusAndEscapeQuits()
     {
         using var app = new App();
         var (hm, sound) = (app.Home, SoundManager.instance);
@@ -150,7 +150,7 @@ public class HomeTests
         Assert.True(app.Click("BtnBackLevel"));
         Assert.True(!hm.PanelLevel.activeSelf && hm.PanelUnit.activeSelf && sound.musicSource.isPlaying);
         app.Click("BtnLevel");
-        hm.OnClickLessonInLevelDetail(4);
+        Assert.True(app.Click("BtnUnit3"));
         app.Wait(1.1f);
         var strip = (RectTransform)hm.ListUnitParent.transform;
         Assert.True(!hm.PanelLevel.activeSelf && hm.PanelUnit.activeSelf);

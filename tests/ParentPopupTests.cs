@@ -183,6 +183,20 @@ public class ParentPopupTests
     }
 
     [Fact]
+    public void LiveClassReminderClickedAwayStaysAwayAfterAReload()
+    {
+        using var app = new App();
+        Assert.True(app.Click("BtnLiveClassNow"));
+        app.Wait(0.1f);
+        Assert.Equal(0, Count(app, "PopupJoinLiveClassNow"));
+        var old = app.Home;
+        old.LoadSceneHome();
+        Reloaded(app, old);
+        app.Wait(1);
+        Assert.Equal(0, Count(app, "PopupJoinLiveClassNow"));
+    }
+
+    [Fact]
     public void LiveClassReminderOnlyInTheTenMinutesBeforeOrDuringAClass()
     {
         using var app = new App();
