@@ -13,6 +13,8 @@ public class StickerThemeTests
     static (int, int) Size(Image i) => ((int)i.sprite.rect.width, (int)i.sprite.rect.height);
     static Image[] Icons(HomeManager h) => Enumerable.Range(0, h.TopicStickerParent.transform.childCount).Select(i => h.TopicStickerParent.transform.GetChild(i).GetComponent<Image>()).ToArray();
     static AudioSource Music => SoundManager.instance.musicSource;
+    // Every image of that server folder is saved: the start's downloads into it have ended.
+    static bool Saved(App a, string dir) => Directory.Exists(a.Persistent + dir) && Directory.GetFiles(a.Persistent + dir).Length == Directory.GetFiles(a.Data + dir, "*.png").Length;
     static void Free(App a) => a.Replace("api/v1/user/info.json", "\"days_vip\":30", "\"days_vip\":0");
 
     static HomeManager Reload(App app, Action leave = null)
@@ -45,7 +47,7 @@ public class StickerThemeTests
     public void CachedStickerAndThemeImagesAreReadFromTheirFilesOnTheNextLoad()
     {
         using var app = new App();
-        Assert.True(app.Run(() => Icons(app.Home).All(i => i.sprite != null) && Directory.GetFiles(app.Persistent + "/themes/default").Length == 12));
+        Assert.True(app.Run(() => Saved(app, "/sticker") && Saved(app, "/themes/default")));
         foreach (var f in Directory.GetFiles(app.Data + "/sticker").Concat(Directory.GetFiles(app.Data + "/themes/default", "*.png"))) File.Delete(f);
         var home = Reload(app);
         Assert.True(app.Run(() => Icons(home).Length == 3 && Icons(home).All(i => i.sprite != null && i.enabled) && Music.clip.name == "mp3"));
@@ -60,6 +62,7 @@ public class StickerThemeTests
         foreach (var (language, reached) in new[] { ("Thai", true), ("Vietnamese", false) })
         {
             using var app = new App(language);
+            Assert.True(app.Run(() => Saved(app, "/sticker")));
             string server = EngineHost.HostMap["kidsapp.example"];
             EngineHost.HostMap.Clear();
             EngineHost.HostMap["gstatic.kidsapp.example"] = server;
@@ -82,7 +85,7 @@ public class StickerThemeTests
         Assert.Equal(app.Home.PanelSticker.transform, App.Find("BannerSticker(Clone)").transform.parent);
         Assert.False(Music.isPlaying);
         var home = Reload(app, () => EngineHost.PressKey(KeyCode.Escape));
-        Assert.True(app.Run(() => Icons(home).Length == 3) && app.Click("BtnLesson4"));
+        Assert.True(app.Run(() => Icons(home).Length == 3 && Music.clip.name == "mp3") && app.Click("BtnLesson4"));
         Assert.True(app.Run(() => home.PanelPart.activeSelf));
         home.ShowPanelAddSticker();
         Assert.True(app.Click("BtnOpenStickerTopic"));
@@ -112,7 +115,7 @@ public class StickerThemeTests
         using var app = new App();
         string theme = app.Data + "/themes/default/", saved = app.Persistent + "/themes/default/";
         var pngs = Directory.GetFiles(theme, "*.png").Select(Path.GetFileName).ToArray();
-        Assert.True(pngs.Length == 12 && app.Run(() => Directory.GetFiles(saved).Length == 12));
+        Assert.True(pngs.Length == 12 && app.Run(() => Saved(app, "/themes/default")));
         Assert.All(pngs, f => Assert.Equal(File.ReadAllBytes(theme + f), File.ReadAllBytes(saved + f)));
         Reload(app); // the first load's unit map may come before its downloads: the next load shows them
         var buttons = new[] { "btn_sticker", "btn_level", "part_page_bg", "btn_back", "btn_report" };

@@ -16,19 +16,20 @@ internal static class Http
     static readonly HttpClient client = new HttpClient();
 
     // A host ending with a HostMap key goes to that base URL, keeping path and query.
-    static Uri Map(string url)
+    static Uri Map(string url, KeyValuePair<string, string>[] hostMap)
     {
         var u = new Uri(url);
-        foreach (var kv in EngineHost.HostMap)
+        foreach (var kv in hostMap)
             if (u.Host.EndsWith(kv.Key, StringComparison.OrdinalIgnoreCase)) return new Uri(kv.Value.TrimEnd('/') + u.PathAndQuery);
         return u;
     }
 
-    // Runs on the thread pool; done(code, body, error, connectionError) runs on the loop thread at a later Step.
+    // Takes the host map as it is when the request is made, then runs on the thread pool; done(code, body, error, connectionError) runs on the loop thread at a later Step.
     internal static void Send(string method, string url, byte[] body, string contentType, Dictionary<string, string> headers,
         Action<long, byte[], string, bool> done)
     {
         Interlocked.Increment(ref EngineHost.inFlight);
+        var hostMap = EngineHost.HostMap.ToArray();
         Task.Run(async () =>
         {
             long code = 0;
@@ -36,7 +37,7 @@ internal static class Http
             string error = null;
             try
             {
-                using var req = new HttpRequestMessage(new HttpMethod(method), Map(url));
+                using var req = new HttpRequestMessage(new HttpMethod(method), Map(url, hostMap));
                 if (body != null) (req.Content = new ByteArrayContent(body)).Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
                 foreach (var h in headers)
                     if (!h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) req.Headers.TryAddWithoutValidation(h.Key, h.Value);
