@@ -312,8 +312,8 @@ public class HomeManager : MonoBehaviour
             string mTimeStartTestLop1 = "";
             string mTimeEndTestLop1 = "";
 
-            string mTimeStartLop2 = "";
-            string mTimeEndLop2 = "";
+            string mTimeStartLop2 = null;
+            string mTimeEndLop2 = null;
            
             foreach (var item in APIRequest.instance.dataConfig.data.configs)
             {
@@ -335,8 +335,8 @@ public class HomeManager : MonoBehaviour
                 }
             }
 
-            // Only the class 1 times are checked for being present. The class 2 strings are
-            // converted unchecked right after.
+            // Only the class 1 times must be present. Missing class 2 times stay null, which
+            // converts to DateTime.MinValue, so the class 2 window below is never entered.
             if (!string.IsNullOrEmpty(mTimeStartTestLop1) && !string.IsNullOrEmpty(mTimeEndTestLop1))
             {
                 bool isShowPopup = false;
@@ -737,9 +737,10 @@ public class HomeManager : MonoBehaviour
             // total raised below before the loading view is hidden.
             checkLoaddingLesson = true;
             // Existing unit items are recorded before being destroyed, so the new ones added below
-            // are kept.
+            // are kept. The old cards leave the lesson and activity lists with them.
             CurrentListUnit();
             ClearAllChild();
+            listLesson.Clear(); listActivity.Clear();
 
             if (APIRequest.instance.dataUnit.data != null)
             {
@@ -1837,6 +1838,7 @@ public class HomeManager : MonoBehaviour
         {
             Debug.Log("Error: " + www.error);
         }
+        www.Dispose();
     }
 
     void saveImage(string path, byte[] imageBytes)
@@ -2251,9 +2253,8 @@ public class HomeManager : MonoBehaviour
         string total = totalPoint.ToString();
 
         UsingFirebaseAnalytic.instance.CompletedPart(part_Code, totalPoint);
-        // The key is the ids joined with no separator, so different id sets can produce the same
-        // key. Example: level 2 unit 34 and level 23 unit 4 both start "234".
-        string dicKeytotalPart = idlevel + idunit + idlesson + idpart;
+        // The key is the ids joined with "_", so different id sets give different keys.
+        string dicKeytotalPart = idlevel + "_" + idunit + "_" + idlesson + "_" + idpart;
         if (!dicTotalPart.ContainsKey(dicKeytotalPart))
         {
             dicTotalPart.Add(dicKeytotalPart, total);
@@ -3382,6 +3383,7 @@ public class HomeManager : MonoBehaviour
             yield return 0;
         }
         AudioClip clip = NAudioPlayer.FromMp3Data(www1.bytes);
+        www1.Dispose();
         SoundManager.instance.PlayMusicBackGround(clip);
     }
 

@@ -22,7 +22,7 @@ public class Home_Part : MonoBehaviour
     public GameObject ImgComplete;
     public Button btnPart;
 
-    string Key() => HomeManager.idLevel.ToString() + HomeManager.idUnit + HomeManager.idLesson + idPart;
+    string Key() => HomeManager.idLevel + "_" + HomeManager.idUnit + "_" + HomeManager.idLesson + "_" + idPart;
 
     void Start()
     {

@@ -160,7 +160,7 @@ public class LessonTests
         int posted = File.Exists(FakeServer.PostLog) ? File.ReadAllText(FakeServer.PostLog).Length : 0;
         Play(app, "BtnLesson4", "BtnPart1", 0.5f, 100, 50, 60);
         Assert.Equal((2, true, false), (AnimtionStarRatingPart.NumberStar, Loaded("PartRating"), Loaded("Game")));
-        Assert.Equal(("70", true), (app.Home.dicTotalPart["24121041041"], app.Event("completed_part part_code=L104P1 point=70")));
+        Assert.Equal(("70", true), (app.Home.dicTotalPart["24_12_104_1041"], app.Event("completed_part part_code=L104P1 point=70")));
         string post = "lessonId=104&partId=1041&point=70&steps=" + Uri.EscapeDataString("{\"70\":{\"point\":100.0},\"71\"");
         Assert.True(app.Run(() => File.ReadAllText(FakeServer.PostLog).Substring(posted).Contains(post)));
         app.Wait(10.1f);
