@@ -68,7 +68,7 @@ public class HomeTests
         Assert.Equal(new[] { false, true, false }, app.Home.listLevelDetail.Select(d => d.activeSelf));
         // A reload on the same screen (ActionNotify's call) rebuilds the cards and their locks.
         app.Home.CallApiListUnitAndLesson(24, app.Home.CallbackListUnitAndLesson);
-        Assert.True(app.Run(() => HomeManager.level == 1 && Cards(app).Length == 10 && Current(Cards(app)[3]), 5));
+        Assert.True(app.Run(() => HomeManager.level == 1 && Cards(app).Length == 10 && Current(Cards(app)[3])));
         Assert.True(Locked(Cards(app)[4]) && Kiosk(app).Length == 3);
     }
 
