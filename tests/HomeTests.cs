@@ -58,6 +58,7 @@ public class HomeTests
     {
         using var app = new App();
         var slots = app.Home.listLevel.Select(l => l.GetComponent<Home_Level>()).ToArray();
+        Assert.True(app.Run(() => slots.All(l => l.numberStenInDetail.text != "")));
         Assert.Equal(new[] { "120 40 120 40", "180 65 180 65", "240 90 240 90" },
             slots.Select(l => $"{l.numberVoca.text} {l.numberSten.text} {l.numberVocaInDetail.text} {l.numberStenInDetail.text}"));
         Assert.True(app.Click("BtnLevel") && app.Click("BtnAllLevels") && app.Click("BtnLevelSlot2"));
