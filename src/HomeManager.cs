@@ -227,7 +227,7 @@ public class HomeManager : MonoBehaviour
             StartCoroutine(InitSpeechPC());
             checkInitSpeechPC = true;
         }
-            Debug.Log(("DEBUG PLATFORM RUNTIME" + Application.platform));
+            Debug.Log("DEBUG PLATFORM RUNTIME" + Application.platform);
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
             Application.targetFrameRate = 60;
             lessonFinished = 0;
@@ -752,7 +752,7 @@ public class HomeManager : MonoBehaviour
                     if (APIRequest.instance.dataUnit.data[i].lessons.Count < 4)
                     {
                         GameObject obj = Instantiate(listCarUnitPrefab[0], ListUnitParent.transform);
-                        obj.transform.localScale = new Vector3(1f, 1f, 1f);
+                        obj.transform.localScale = Vector3.one;
                         obj.GetComponent<Home_Unit>().Name.text =
                             APIRequest.instance.dataUnit.data[i].info.name.ToUpper();
 
@@ -770,7 +770,7 @@ public class HomeManager : MonoBehaviour
                             GameObject objLesson = Instantiate(LessonPrefab,
                                 obj.transform.GetChild(0).GetChild(3).position, Quaternion.identity);
                             objLesson.transform.SetParent(obj.transform.GetChild(0).GetChild(3).transform);
-                            objLesson.transform.localScale = new Vector3(1f, 1f, 1f);
+                            objLesson.transform.localScale = Vector3.one;
                             if (!LeanLocalization.CurrentLanguage.Equals("Vietnamese"))
                             {
                                 objLesson.transform.GetChild(2).GetComponent<Home_Lesson>().nameLesson.gameObject
@@ -833,7 +833,7 @@ public class HomeManager : MonoBehaviour
                                 GameObject objLesson = Instantiate(LessonActivityPrefab,
                                     activityCarUnit.transform.GetChild(0).GetChild(2).position, Quaternion.identity);
                                 objLesson.transform.SetParent(activityCarUnit.transform.GetChild(0).GetChild(2).transform);
-                                objLesson.transform.localScale = new Vector3(1f, 1f, 1f);
+                                objLesson.transform.localScale = Vector3.one;
                                 if (!LeanLocalization.CurrentLanguage.Equals("Vietnamese"))
                                 {
                                     objLesson.GetComponent<Home_Lesson>().nameLesson.gameObject
@@ -866,7 +866,7 @@ public class HomeManager : MonoBehaviour
                     else if (APIRequest.instance.dataUnit.data[i].lessons.Count == 4)
                     {
                         GameObject obj = Instantiate(listCarUnitPrefab[1], ListUnitParent.transform);
-                        obj.transform.localScale = new Vector3(1f, 1f, 1f);
+                        obj.transform.localScale = Vector3.one;
                         obj.GetComponent<Home_Unit>().Name.text =
                             APIRequest.instance.dataUnit.data[i].info.name.ToUpper();
                         if (LeanLocalization.CurrentLanguage == "Vietnamese")
@@ -882,7 +882,7 @@ public class HomeManager : MonoBehaviour
                             GameObject objLesson = Instantiate(LessonPrefab,
                                 obj.transform.GetChild(0).GetChild(3).position, Quaternion.identity);
                             objLesson.transform.SetParent(obj.transform.GetChild(0).GetChild(3).transform);
-                            objLesson.transform.localScale = new Vector3(1f, 1f, 1f);
+                            objLesson.transform.localScale = Vector3.one;
                             if (!LeanLocalization.CurrentLanguage.Equals("Vietnamese"))
                             {
                                 objLesson.transform.GetChild(2).GetComponent<Home_Lesson>().nameLesson.gameObject
@@ -943,7 +943,7 @@ public class HomeManager : MonoBehaviour
                                 GameObject objLesson = Instantiate(LessonActivityPrefab,
                                     activityCarUnit.transform.GetChild(0).GetChild(2).position, Quaternion.identity);
                                 objLesson.transform.SetParent(activityCarUnit.transform.GetChild(0).GetChild(2).transform);
-                                objLesson.transform.localScale = new Vector3(1f, 1f, 1f);
+                                objLesson.transform.localScale = Vector3.one;
                                 if (!LeanLocalization.CurrentLanguage.Equals("Vietnamese"))
                                 {
                                     objLesson.GetComponent<Home_Lesson>().nameLesson.gameObject
@@ -972,10 +972,6 @@ public class HomeManager : MonoBehaviour
                                 listActivity.Add(objLesson);
                             }
                         }
-                    }
-                    else
-                    {
-                        int numberObj = APIRequest.instance.dataUnit.data[i].lessons.Count;
                     }
 
                     GameObject objLevel =
@@ -2087,7 +2083,7 @@ public class HomeManager : MonoBehaviour
         SoundManager.instance.StopfxSource();
         if (panelBoMe != null)
         {
-            panelBoMe.transform.GetChild(0).DOScale(new Vector3(0, 0, 0), 0.5f).SetEase(Ease.OutQuad)
+            panelBoMe.transform.GetChild(0).DOScale(Vector3.zero, 0.5f).SetEase(Ease.OutQuad)
                 .OnComplete(() => { panelBoMe.GetComponent<Image>().enabled = false; });
             panelBoMe.transform.parent = canvas2.transform;
         }
@@ -2105,7 +2101,7 @@ public class HomeManager : MonoBehaviour
         BGRepeat.SetActive(false);
         Bird.transform.position = PointCheckBot.position;
         Bird.transform.DOLocalRotate(Vector3.zero, 0);
-        Bird.transform.DOLocalMove(new Vector3(0, 0, 0), 0.35f);
+        Bird.transform.DOLocalMove(Vector3.zero, 0.35f);
         yield return new WaitForSeconds(0.45f);
         Bird.transform.DOLocalRotate(new Vector3(0, 0, 90), 0.2f).OnComplete(() =>
         {
@@ -2189,7 +2185,7 @@ public class HomeManager : MonoBehaviour
         Bird.transform.position = PointCheckBot.position;
         Bird.transform.DOLocalRotate(Vector3.zero, 0);
         PanelInfoParent.SetActive(false);
-        Bird.transform.DOLocalMove(new Vector3(0, 0, 0), 0.65f);
+        Bird.transform.DOLocalMove(Vector3.zero, 0.65f);
         yield return new WaitForSeconds(0.75f);
         Bird.transform.DOLocalRotate(new Vector3(0, 0, -90), 0.2f).OnComplete(() =>
         {
@@ -2205,7 +2201,7 @@ public class HomeManager : MonoBehaviour
             StartCoroutine(InitSpeechPC());
             checkInitSpeechPC = true;
         }
-        Debug.Log(("DEBUG PLATFORM RUNTIME" + Application.platform));
+        Debug.Log("DEBUG PLATFORM RUNTIME" + Application.platform);
         fullScreen.ShowLandScapeLeft(true);
         yield return new WaitForSeconds(0.6f);
 
@@ -2420,20 +2416,18 @@ public class HomeManager : MonoBehaviour
                                                     {
                                                         // Only the date is stored, so the later day count is
                                                         // in whole calendar days.
-                                                        DateTime d = System.DateTime.Now;
-                                                        DateTime d1 = d.Date;
-                                                        Debug.Log("SET TIMEEND" + d1);
-                                                        PlayerPrefs.SetString("TimeEndUnlock", d1.ToString());
+                                                        DateTime today = DateTime.Now.Date;
+                                                        Debug.Log("SET TIMEEND" + today);
+                                                        PlayerPrefs.SetString("TimeEndUnlock", today.ToString());
                                                     }
                                                 }
                                                 else
                                                 {
                                                     if (posIndexLesson == 0 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeStartUnlock", "") == "")
                                                     {
-                                                        DateTime a = System.DateTime.Now;
-                                                        DateTime aa = a.Date;
-                                                        Debug.Log("SET TIMESTART" + aa);
-                                                        PlayerPrefs.SetString("TimeStartUnlock", aa.ToString());
+                                                        DateTime today = DateTime.Now.Date;
+                                                        Debug.Log("SET TIMESTART" + today);
+                                                        PlayerPrefs.SetString("TimeStartUnlock", today.ToString());
                                                     }
                                                 }
                                             }
@@ -2443,19 +2437,17 @@ public class HomeManager : MonoBehaviour
                                                 // positions above 5.
                                                 if (posIndex % 2 == 1 && posIndexLesson == mUnitNext.lessons.Count - 1 && posIndex > 5 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeEndUnlock", "") == "" && PlayerPrefs.GetString("TimeStartUnlock", "") != "")
                                                 {
-                                                    DateTime d = System.DateTime.Now;
-                                                    DateTime d1 = d.Date;
-                                                    Debug.Log("SET TIMEEND" + d1);
-                                                    PlayerPrefs.SetString("TimeEndUnlock", d1.ToString());
+                                                    DateTime today = DateTime.Now.Date;
+                                                    Debug.Log("SET TIMEEND" + today);
+                                                    PlayerPrefs.SetString("TimeEndUnlock", today.ToString());
                                                 }
                                                 else
                                                 {
                                                     if (posIndex % 2 == 0 && posIndexLesson == 0 && posIndex > 5 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeStartUnlock", "") == "")
                                                     {
-                                                        DateTime a = System.DateTime.Now;
-                                                        DateTime aa = a.Date;
-                                                        Debug.Log("SET TIMESTART" + aa);
-                                                        PlayerPrefs.SetString("TimeStartUnlock", aa.ToString());
+                                                        DateTime today = DateTime.Now.Date;
+                                                        Debug.Log("SET TIMESTART" + today);
+                                                        PlayerPrefs.SetString("TimeStartUnlock", today.ToString());
                                                     }
                                                 }
                                             }
@@ -2471,7 +2463,7 @@ public class HomeManager : MonoBehaviour
                                     }
                                     else
                                     {
-                                        UsingFirebaseAnalytic.instance.LevelUp((level).ToString(),
+                                        UsingFirebaseAnalytic.instance.LevelUp(level.ToString(),
                                             (level + 1).ToString());
                                         Debug.Log("HETLEVEL");
                                     }
@@ -2490,12 +2482,8 @@ public class HomeManager : MonoBehaviour
                                     // For trial users, each newly started part raises IndexPartMax
                                     // and records today's date. ShowPopUpUserFree uses both to
                                     // decide which popup to show.
-                                    int indexPartTemp = PlayerPrefs.GetInt("IndexPartMax", 0);
-                                    indexPartTemp++;
-                                    PlayerPrefs.SetInt("IndexPartMax", indexPartTemp);
-                                    DateTime d = System.DateTime.Now;
-                                    DateTime d1 = d.Date;
-                                    PlayerPrefs.SetString("TimeUnlockPart", d1.ToString());
+                                    PlayerPrefs.SetInt("IndexPartMax", PlayerPrefs.GetInt("IndexPartMax", 0) + 1);
+                                    PlayerPrefs.SetString("TimeUnlockPart", DateTime.Now.Date.ToString());
                                 }
                             }
 
@@ -2557,20 +2545,18 @@ public class HomeManager : MonoBehaviour
                                             {
                                                 if (posIndexLesson == mUnitNext.lessons.Count - 1 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeEndUnlock", "") == "" && PlayerPrefs.GetString("TimeStartUnlock", "") != "")
                                                 {
-                                                    DateTime d = System.DateTime.Now;
-                                                    DateTime d1 = d.Date;
-                                                    Debug.Log("SET TIMEEND" + d1);
-                                                    PlayerPrefs.SetString("TimeEndUnlock", d1.ToString());
+                                                    DateTime today = DateTime.Now.Date;
+                                                    Debug.Log("SET TIMEEND" + today);
+                                                    PlayerPrefs.SetString("TimeEndUnlock", today.ToString());
                                                 }
                                             }
                                             else
                                             {
                                                 if (posIndexLesson == 0 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeStartUnlock", "") == "")
                                                 {
-                                                    DateTime a = System.DateTime.Now;
-                                                    DateTime aa = a.Date;
-                                                    Debug.Log("SET TIMESTART" + aa);
-                                                    PlayerPrefs.SetString("TimeStartUnlock", aa.ToString());
+                                                    DateTime today = DateTime.Now.Date;
+                                                    Debug.Log("SET TIMESTART" + today);
+                                                    PlayerPrefs.SetString("TimeStartUnlock", today.ToString());
                                                 }
                                             }
                                         }
@@ -2578,19 +2564,17 @@ public class HomeManager : MonoBehaviour
                                         {
                                             if (posIndex % 2 == 1 && posIndexLesson == mUnitNext.lessons.Count - 1 && posIndex > 5 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeEndUnlock", "") == "" && PlayerPrefs.GetString("TimeStartUnlock", "") != "")
                                             {
-                                                DateTime d = System.DateTime.Now;
-                                                DateTime d1 = d.Date;
-                                                Debug.Log("SET TIMEEND" + d1);
-                                                PlayerPrefs.SetString("TimeEndUnlock", d1.ToString());
+                                                DateTime today = DateTime.Now.Date;
+                                                Debug.Log("SET TIMEEND" + today);
+                                                PlayerPrefs.SetString("TimeEndUnlock", today.ToString());
                                             }
                                             else
                                             {
                                                 if (posIndex % 2 == 0 && posIndexLesson == 0 && posIndex > 5 && !listLesson[j].GetComponent<Home_Lesson>().isLessonCompleted && PlayerPrefs.GetString("TimeStartUnlock", "") == "")
                                                 {
-                                                    DateTime a = System.DateTime.Now;
-                                                    DateTime aa = a.Date;
-                                                    Debug.Log("SET TIMESTART" + aa);
-                                                    PlayerPrefs.SetString("TimeStartUnlock", aa.ToString());
+                                                    DateTime today = DateTime.Now.Date;
+                                                    Debug.Log("SET TIMESTART" + today);
+                                                    PlayerPrefs.SetString("TimeStartUnlock", today.ToString());
                                                 }
                                             }
                                         }
@@ -2638,7 +2622,7 @@ public class HomeManager : MonoBehaviour
                                     mTypeLesson != 2 && mTypeLesson != 3 &&
                                     LeanLocalization.CurrentLanguage.Equals("Vietnamese") && isStartPartNew)
                                 {
-                                        Instantiate(this.PanelPopUpEventTet, this.PanelHome.transform);
+                                        Instantiate(PanelPopUpEventTet, PanelHome.transform);
                                         listPart[i + 1].GetComponent<Home_Part>().imgLevel.color =
                                             new Color32(255, 131, 89, 255);
                                         listPart[i + 1].GetComponent<Home_Part>().PartVisible.SetActive(false);
@@ -2666,12 +2650,8 @@ public class HomeManager : MonoBehaviour
                             {
                                 if (PlayerPrefs.GetInt("CompleteUnitTrial", 0) == 1)
                                 {
-                                    int indexPartTemp = PlayerPrefs.GetInt("IndexPartMax", 0);
-                                    indexPartTemp++;
-                                    PlayerPrefs.SetInt("IndexPartMax", indexPartTemp);
-                                    DateTime d = System.DateTime.Now;
-                                    DateTime d1 = d.Date;
-                                    PlayerPrefs.SetString("TimeUnlockPart", d1.ToString());
+                                    PlayerPrefs.SetInt("IndexPartMax", PlayerPrefs.GetInt("IndexPartMax", 0) + 1);
+                                    PlayerPrefs.SetString("TimeUnlockPart", DateTime.Now.Date.ToString());
                                 }
                             }
 
@@ -2740,7 +2720,7 @@ public class HomeManager : MonoBehaviour
             {
                 canvas.matchWidthOrHeight = 0f;
             }
-            GameObject lessonReport = Instantiate(PanelLessonReportPrefab, PanelPart.transform);
+            Instantiate(PanelLessonReportPrefab, PanelPart.transform);
         }
         else
         {
@@ -2813,7 +2793,7 @@ public class HomeManager : MonoBehaviour
             mTypeLesson != 2 && mTypeLesson != 3 && vipDay > 0 &&
             LeanLocalization.CurrentLanguage.Equals("Vietnamese"))
         {
-                Instantiate(this.PanelPopUpEventTet, this.PanelHome.transform);
+                Instantiate(PanelPopUpEventTet, PanelHome.transform);
         }
         else
         {
@@ -2974,12 +2954,11 @@ public class HomeManager : MonoBehaviour
             Debug.Log("Tong So Ngay" + days);
             PlayerPrefs.SetInt("TongSoNgayUnLock", days);
             int timeCheck = -1;
-            DateTime d3 = System.DateTime.Now;
-            DateTime MinusDay = d3.Date;
+            DateTime today = DateTime.Now.Date;
             if (PlayerPrefs.GetString("Monday") != "")
             {
                 DateTime convertTimeMonDay = Convert.ToDateTime(PlayerPrefs.GetString("Monday"));
-                timeCheck = (MinusDay - convertTimeMonDay).Days;
+                timeCheck = (today - convertTimeMonDay).Days;
             }
 
             Debug.Log("TONG SO NGAY MONDAY" + timeCheck);
@@ -3320,7 +3299,7 @@ public class HomeManager : MonoBehaviour
             {
                 if (!File.Exists(Application.persistentDataPath + APIRequest.instance.dataConfig.data.themes.url + LoadImage))
                 {
-                    downloadImage(url + LoadImage + "?v" + System.DateTime.Now.ToString(),
+                    downloadImage(url + LoadImage + "?v" + DateTime.Now.ToString(),
                         Application.persistentDataPath + APIRequest.instance.dataConfig.data.themes.url + LoadImage,
                         null);
                 }
