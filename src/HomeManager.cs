@@ -3207,7 +3207,7 @@ public class HomeManager : MonoBehaviour
 
         _mSpeechDetectionPlugin.ManagementLaunchProxy();
         myProcess = Process.Start("CHROME.EXE", "http://localhost:5000");
-        StartCoroutine(delayChorme());
+        StartCoroutine(delayChrome());
         if (_mSpeechDetectionPlugin == null)
         {
             Debug.LogError("WebGL Speech khong duoc set");
@@ -3222,7 +3222,7 @@ public class HomeManager : MonoBehaviour
         Debug.Log("set speech DONE");
     }
 
-    private IEnumerator delayChorme()
+    private IEnumerator delayChrome()
     {
         yield return new WaitForSeconds(1f);
         // The window is looked up by title after a 1 second delay. It is minimised (2) and then
@@ -3282,7 +3282,7 @@ public class HomeManager : MonoBehaviour
     {
         if (APIRequest.instance.dataConfig.data.themes != null)
         {
-            string[] LoadImageInListSticker = {
+            string[] themeImageNames = {
                                 "btn_sticker.png", "btn_level.png",
                                 "btn_parent.png", "bus_body.png",
                                 "bus_fender_back.png", "bus_fender_front.png",
@@ -3295,12 +3295,12 @@ public class HomeManager : MonoBehaviour
                 url = LocalPathUtils.domain + url;
             }
 
-            foreach (string LoadImage in LoadImageInListSticker)
+            foreach (string imageName in themeImageNames)
             {
-                if (!File.Exists(Application.persistentDataPath + APIRequest.instance.dataConfig.data.themes.url + LoadImage))
+                if (!File.Exists(Application.persistentDataPath + APIRequest.instance.dataConfig.data.themes.url + imageName))
                 {
-                    downloadImage(url + LoadImage + "?v" + DateTime.Now.ToString(),
-                        Application.persistentDataPath + APIRequest.instance.dataConfig.data.themes.url + LoadImage,
+                    downloadImage(url + imageName + "?v" + DateTime.Now.ToString(),
+                        Application.persistentDataPath + APIRequest.instance.dataConfig.data.themes.url + imageName,
                         null);
                 }
             }
